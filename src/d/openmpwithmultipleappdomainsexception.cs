@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace d
+{
+    /// <summary>
+    /// Serializable, with the serialization constructor, so instances can cross app-domain
+    /// boundaries.
+    /// </summary>
+    [Serializable]
+    internal class OpenMPWithMultipleAppdomainsException : Exception
+    {
+        protected OpenMPWithMultipleAppdomainsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+
+        public OpenMPWithMultipleAppdomainsException()
+            : base()
+        {
+        }
+    }
+}
