@@ -26,14 +26,14 @@ class Bootstrap
         {
             AssemblyName assembly = assemblies[i];
             // Compares only the simple name before the first comma, so any version, culture or
-            // token of a referenced assembly resolves to the same file. A name with no comma makes
-            // IndexOf return -1 and Substring throw.
+            // token of a referenced assembly resolves to the same file. A requested name may have
+            // no comma (a load by simple name), so it is split rather than cut at IndexOf.
             if (assembly.FullName.Substring(0, assembly.FullName.IndexOf(",")) ==
-                args.Name.Substring(0, args.Name.IndexOf(",")))
+                args.Name.Split(',')[0])
             {
                 // Loads from the plugin's own directory, captured in Initialize; before that runs
                 // _assemblyPath is null and the path starts with a bare backslash.
-                assemblyPath = _assemblyPath + "\\" + args.Name.Substring(0, args.Name.IndexOf(",")) + ".dll";
+                assemblyPath = _assemblyPath + "\\" + args.Name.Split(',')[0] + ".dll";
                 break;
             }
         }

@@ -17,5 +17,7 @@ public class BootstrapTests
     {
         ResolveEventArgs args = new ResolveEventArgs("Unreferenced.Library, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null");
         Assert.Null(Bootstrap.MyResolveEventHandler(null, args));
+        // A load by simple name carries no comma.
+        Assert.Null(Bootstrap.MyResolveEventHandler(null, new ResolveEventArgs("Unreferenced.Library")));
     }
 }
