@@ -16,7 +16,7 @@ class Bootstrap
     private static string _assemblyPath;
 
     // The resolve event handler.
-    public static System.Reflection.Assembly MyResolveEventHandler(System.Object sender, ResolveEventArgs args)
+    public static Assembly MyResolveEventHandler(object sender, ResolveEventArgs args)
     {
         // Stays empty unless the requested name matches a referenced assembly; then the handler
         // returns null and resolution falls through to the runtime.
@@ -49,28 +49,21 @@ class Bootstrap
 
     public static void Initialize()
     {
-        AppDomain domain = null;
-        string pluginAssemblyName = null;
-        Exception exception = null;
-
         // Repeated calls are no-ops, so the handler is subscribed at most once. If anything after
         // the subscription throws, the flag stays false and a later call subscribes again.
         if (!Bootstrap._initialized)
         {
             try
             {
-                domain = AppDomain.CurrentDomain;
                 // Subscribe before anything touches the bundled libraries, so their lookups can be
                 // redirected to the plugin directory.
-                domain.AssemblyResolve += MyResolveEventHandler;
-                pluginAssemblyName = Assembly.GetExecutingAssembly().Location;
-                _assemblyPath = System.IO.Path.GetDirectoryName(pluginAssemblyName);
+                AppDomain.CurrentDomain.AssemblyResolve += MyResolveEventHandler;
+                _assemblyPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 Bootstrap._initialized = true;
             }
             catch (Exception e)
             {
-                exception = e;
-                MessageBox.Show(exception.ToString());
+                MessageBox.Show(e.ToString());
             }
         }
     }
@@ -151,7 +144,6 @@ class Bootstrap
     /// </summary>
     public static void SetTime(int tick, int totalTicks, int ticksPerFrame)
     {
-        Exception exception = null;
         if (Bootstrap._initialized)
         {
             try
@@ -160,15 +152,13 @@ class Bootstrap
             }
             catch (Exception e)
             {
-                exception = e;
-                MessageBox.Show(exception.ToString());
+                MessageBox.Show(e.ToString());
             }
         }
     }
 
     public static void SetAutoFocus([MarshalAs(UnmanagedType.U1)] bool enabled)
     {
-        Exception exception = null;
         if (Bootstrap._initialized)
         {
             try
@@ -177,8 +167,7 @@ class Bootstrap
             }
             catch (Exception e)
             {
-                exception = e;
-                MessageBox.Show(exception.ToString());
+                MessageBox.Show(e.ToString());
             }
         }
     }
@@ -205,7 +194,7 @@ class Bootstrap
         {
             // Both pointers must be non-null, zero-terminated strings in the system ANSI code
             // page; new string(sbyte*) reads up to the terminator.
-            OctaneUIManager.LoadAnimationSettings((OctaneUI.SaveFileType)fileType, new string(filePrefix), new string(imageDirectory), cameraMotionBlur, objectMotionBlur);
+            OctaneUIManager.LoadAnimationSettings((SaveFileType)fileType, new string(filePrefix), new string(imageDirectory), cameraMotionBlur, objectMotionBlur);
         }
     }
 
@@ -249,7 +238,7 @@ class Bootstrap
         }
         if (brightness < 1.0f)
         {
-            value = (byte)((uint)((double)value * (double)brightness) & 255);
+            value = (byte)((uint)((double)value * brightness) & 255);
         }
         return value;
     }
@@ -275,19 +264,18 @@ class Bootstrap
             if (numberOfBytes > 0u)
             {
                 // Runs once per pixel; ((4*size - 1) >> 2) + 1 equals size.
-                for (int loop = (int)((((numberOfBytes - 1u) >> 2) + 1)); loop > 0; --loop, index += 4)
+                for (int loop = (int)(((numberOfBytes - 1u) >> 2) + 1); loop > 0; --loop, index += 4)
                 {
-                    buffer[index] = Process((byte)*b++, invert, brightness);
-                    buffer[index + 1] = Process((byte)*g++, invert, brightness);
-                    buffer[index + 2] = Process((byte)*r++, invert, brightness);
+                    buffer[index] = Process(*b++, invert, brightness);
+                    buffer[index + 1] = Process(*g++, invert, brightness);
+                    buffer[index + 2] = Process(*r++, invert, brightness);
                     // A null alpha channel yields fully opaque pixels.
-                    buffer[index + 3] = a != null ? (byte)*a++ : (byte)255;
+                    buffer[index + 3] = a != null ? *a++ : (byte)255;
                 }
             }
-            PixelFormat format = PixelFormats.Bgra32;
             // The stride assumes tightly packed rows, so size must equal width * height or
             // BitmapSource.Create rejects the buffer.
-            OctaneUIManager.UpdateMapBackdrop(BitmapSource.Create(width, height, 96.0, 96.0, format, null, buffer, width << 2), tiled, seamless, tileX, tileY, flipX, flipY, rotate90);
+            OctaneUIManager.UpdateMapBackdrop(BitmapSource.Create(width, height, 96.0, 96.0, PixelFormats.Bgra32, null, buffer, width << 2), tiled, seamless, tileX, tileY, flipX, flipY, rotate90);
         }
     }
 
@@ -311,7 +299,7 @@ class Bootstrap
             {
                 // Writes four bytes per iteration, so size must be a multiple of four; otherwise
                 // the last iteration writes past the buffer.
-                for (int loop = (int)((((size - 1u) >> 2) + 1)); loop > 0; --loop, index += 4)
+                for (int loop = (int)(((size - 1u) >> 2) + 1); loop > 0; --loop, index += 4)
                 {
                     buffer[index + 0] = Process(*bgraBuff++, invert, brightness);
                     buffer[index + 1] = Process(*bgraBuff++, invert, brightness);
@@ -320,8 +308,7 @@ class Bootstrap
                     buffer[index + 3] = *bgraBuff++;
                 }
             }
-            PixelFormat format = PixelFormats.Bgra32;
-            OctaneUIManager.UpdateMapBackdrop(BitmapSource.Create(width, height, 96.0, 96.0, format, null, buffer, width << 2), tiled, seamless, tileX, tileY, flipX, flipY, rotate90);
+            OctaneUIManager.UpdateMapBackdrop(BitmapSource.Create(width, height, 96.0, 96.0, PixelFormats.Bgra32, null, buffer, width << 2), tiled, seamless, tileX, tileY, flipX, flipY, rotate90);
         }
     }
 
