@@ -5,7 +5,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Security;
 using System.Threading;
 
-namespace d
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Stack of handlers run when the app domain unloads or the process exits, guarded by a single

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace d
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Serializable, with the serialization constructor, so instances can cross app-domain
