@@ -35,7 +35,7 @@ public partial class ValueWrappers
             return new Int64Value(longValue);
         }
 
-        public override unsafe void* ToPointer2()
+        public override unsafe void* ToPointer()
         {
             return ToIntPtr().ToPointer();
         }
@@ -90,7 +90,7 @@ public partial class ValueWrappers
 
         public static ConvertibleValue ShiftRight(ConvertibleValue value, ConvertibleValue amount, bool isUnsigned)
         {
-            int shift = amount.ToInt322();
+            int shift = amount.ToInt32();
             if (isUnsigned)
             {
                 // Unsigned shifts fill with zeros and signed shifts copy the sign bit. For -8 >> 1
@@ -123,7 +123,7 @@ public partial class ValueWrappers
                 long y = right.ToInt64();
                 flag = x == y ? 8 : (x < y ? 2 : 32);
             }
-            return new ArrayAllocation(flag);
+            return new Int32Value(flag);
         }
 
         public override ConvertibleValue Normalize()
@@ -196,13 +196,13 @@ public partial class ValueWrappers
             return longValue;
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
             return (int)longValue;
         }
     }
 
-    private sealed partial class CallFactory : AccessorBase
+    private sealed partial class SingleValue : AccessorBase
     {
         private float floatValue;
 
@@ -215,7 +215,7 @@ public partial class ValueWrappers
             ConvertibleValue second = isUnsigned ? right.Normalize() : right;
             float y = second.ToSingle();
             // Float division never throws: x / 0 gives an infinity, and 0 / 0 gives NaN.
-            return new CallFactory(x / y);
+            return new SingleValue(x / y);
         }
 
         public override IntPtr ToIntPtr()
@@ -259,7 +259,7 @@ public partial class ValueWrappers
 
         public static ConvertibleValue Negate(ConvertibleValue value)
         {
-            return new CallFactory(-value.ToSingle());
+            return new SingleValue(-value.ToSingle());
         }
 
         public override ushort ToUInt16()
@@ -284,7 +284,7 @@ public partial class ValueWrappers
             float x = first.ToSingle();
             ConvertibleValue second = isUnsigned ? right.Normalize() : right;
             float y = second.ToSingle();
-            return new CallFactory(x - y);
+            return new SingleValue(x - y);
         }
 
         public override TypeCode GetValueTypeCode()
@@ -298,7 +298,7 @@ public partial class ValueWrappers
             float x = first.ToSingle();
             ConvertibleValue second = isUnsigned ? right.Normalize() : right;
             float y = second.ToSingle();
-            return new CallFactory(x * y);
+            return new SingleValue(x * y);
         }
 
         public override float ToSingle()
@@ -322,17 +322,17 @@ public partial class ValueWrappers
             float x = first.ToSingle();
             ConvertibleValue second = isUnsigned ? right.Normalize() : right;
             float y = second.ToSingle();
-            return new CallFactory(x + y);
+            return new SingleValue(x + y);
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
             return (int)floatValue;
         }
 
         public override ConvertibleValue Copy()
         {
-            return new CallFactory(floatValue);
+            return new SingleValue(floatValue);
         }
 
         public override char ToChar()
@@ -358,7 +358,7 @@ public partial class ValueWrappers
             {
                 flag = x > y ? 32 : 2;
             }
-            return new ArrayAllocation(flag);
+            return new Int32Value(flag);
         }
 
         public override object GetValueObject()
@@ -372,7 +372,7 @@ public partial class ValueWrappers
         }
     }
 
-    private sealed partial class BranchFactory : AccessorBase
+    private sealed partial class DoubleValue : AccessorBase
     {
         private double doubleValue;
 
@@ -394,7 +394,7 @@ public partial class ValueWrappers
 
         public static ConvertibleValue Negate(ConvertibleValue value)
         {
-            return new BranchFactory(-value.ToDouble());
+            return new DoubleValue(-value.ToDouble());
         }
 
         public override long ToInt64()
